@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Lean.Localization;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+// What Unity would load from the main-menu scene and its assets, wired as the scene wires it.
+public class MainScene
+{
+	public static readonly string[] FlagCodes = { "us", "kr", "jp", "de", "fr", "gb", "br", "cn" };
+
+	public BTMainUI ui;
+
+	public TextMeshProUGUI coinLabel;
+
+	private readonly GameObject canvas;
+
+	public MainScene()
+	{
+		Engine.Reset();
+		canvas = new GameObject("Canvas");
+		string dataFolder = Path.Combine(AppContext.BaseDirectory, "Data");
+		LeanLocalization.phrases = JsonUtility.FromJson<Dictionary<string, string>>(File.ReadAllText(Path.Combine(dataFolder, "Phrases.json")));
+		SoundManager sound = new GameObject("SoundManager").AddComponent<SoundManager>();
+		sound.bgmClips = Blanks<AudioClip>("bgm", 7);
+		sound.sfxClips = Blanks<AudioClip>("sfx", 17);
+		new GameObject("LateUpdater").AddComponent<LateUpdaterLastOrder>();
+		new GameObject("EventSystem").AddComponent<EventSystem>();
+		Scene map = SceneManager.CreateScene("map_Floor_01");
+		SceneManager.MoveGameObjectToScene(new GameObject("Directional Light").AddComponent<Light>().gameObject, map);
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		List<GameObject> prefabList = new List<GameObject> { Add<Transform>("coin_effect", prefabs.transform).gameObject };
+		canvas.SetActive(false);
+		ui = canvas.AddComponent<BTMainUI>();
+		ui.gamedata = new GameDataObject { data = JsonUtility.FromJson<GameData>(File.ReadAllText(Path.Combine(dataFolder, "GameData.json"))) };
+		foreach (TGDataCommon.TankData tank in ui.gamedata.data.tanks)
+		{
+			TankUpgradeSet2 model = Add<TankUpgradeSet2>(tank.tankID, prefabs.transform);
+			model.turretTransform = Add<Transform>("Turret", model.transform);
+			model.partSets = Enumerable.Range(0, 3).Select(i => Add<Transform>("Set" + i, model.transform).gameObject).ToArray();
+			prefabList.Add(model.gameObject);
+		}
+		GameObject preloader = new GameObject("Preloader");
+		preloader.SetActive(false);
+		preloader.AddComponent<PrefabPreloader>().prefabs = prefabList.ToArray();
+		preloader.SetActive(true);
+		ui.coinPrefab = Add<Transform>("coin", prefabs.transform).gameObject;
+		ui.popups = Enumerable.Range(0, 21).Select(i => Add<Transform>("Popup" + i).gameObject).ToArray();
+		Array.ForEach(ui.popups, p => p.SetActive(false));
+		foreach (int i in new[] { 6, 7 })
+		{
+			ui.popups[i].AddComponent<BTInventory>().label = Add<TextMeshProUGUI>("List", ui.popups[i].transform);
+		}
+		foreach (int i in new[] { 15, 18, 20 })
+		{
+			ui.popups[i].AddComponent<BTCommonPopup>().mainText = Add<TextMeshProUGUI>("Text", ui.popups[i].transform);
+		}
+		ui.worldRankList = Add<BTRankPanel>("WorldRank");
+		ui.worldRankList.label = Add<TextMeshProUGUI>("List", ui.worldRankList.transform);
+		ui.localRankList = Add<BTRankPanel>("LocalRank");
+		ui.localRankList.label = Add<TextMeshProUGUI>("List", ui.localRankList.transform);
+		ui.purchaseLoadingPopup = Add<Transform>("PurchaseLoading").gameObject;
+		ui.purchaseLoadingPopup.SetActive(false);
+		ui.flagIcons = FlagCodes.Select(code => new Sprite { name = code }).ToArray();
+		ui.flag = Add<Image>("Flag");
+		ui.flag2 = Add<Image>("Flag2");
+		ui.nickname = Add<Text>("Nickname");
+		ui.nickname2 = Add<Text>("Nickname2");
+		ui.nicknameInput = Add<InputField>("NicknameInput");
+		ui.nicknameInput2 = Add<InputField>("NicknameInput2");
+		ui.ranking = Add<TextMeshProUGUI>("Ranking");
+		ui.bestKill = Add<TextMeshProUGUI>("BestKill");
+		ui.bestKill2 = Add<TextMeshProUGUI>("BestKill2");
+		ui.avgKill = Add<TextMeshProUGUI>("AvgKill");
+		ui.totalKill = Add<TextMeshProUGUI>("TotalKill");
+		ui.result_bestKill = Add<TextMeshProUGUI>("ResultBestKill");
+		ui.result_currentlKill = Add<TextMeshProUGUI>("ResultKill");
+		ui.result_gold = Add<TextMeshProUGUI>("ResultGold");
+		ui.versionString = Add<TextMeshProUGUI>("Version");
+		ui.tankName = Add<TextMeshProUGUI>("TankName");
+		ui.tankDesc = Add<TextMeshProUGUI>("TankDesc");
+		ui.addCoinText = Add<TextMeshProUGUI>("AddCoin");
+		ui.missionProgress = Add<TextMeshProUGUI>("MissionProgress");
+		ui.missionGuage = Add<Image>("MissionGauge");
+		ui.level_fg = Enumerable.Range(0, 10).Select(i => Add<Image>("Level" + i)).ToArray();
+		ui.tankRoot = Add<Transform>("TankRoot");
+		ui.tankRootSpawn = Add<Transform>("Spawn", ui.tankRoot);
+		ui.tankRoot_popup = Add<Transform>("TankRootPopup");
+		ui.tankRootSpawn_popup = Add<Transform>("Spawn", ui.tankRoot_popup);
+		ui.tankShadow = Add<Transform>("TankShadow");
+		ui.uiCamObject = Add<Transform>("UICamera").gameObject;
+		ui.coinRoot = Add<Transform>("CoinRoot");
+		ui.coinTarget = Add<Transform>("CoinTarget");
+		ui.coinTarget.position = new Vector3(800f, 500f, 0f);
+		ui.newMark = Add<Transform>("NewMark").gameObject;
+		ui.BtnFreeGold = Add<Transform>("BtnFreeGold").gameObject;
+		ui.addCoinAnim = Add<Animator>("AddCoinAnim");
+		ui.missionAnimator = Add<Animator>("MissionAnim");
+		ui.missionGuageAnimator = Add<Animator>("MissionGaugeAnim");
+		coinLabel = Add<TextMeshProUGUI>("Coin");
+		BTPlayerData.OnCoinUpdate += coin => coinLabel.text = coin.ToString();
+		canvas.SetActive(true);
+	}
+
+	private T Add<T>(string name, Transform parent = null) where T : Component
+	{
+		GameObject gameObject = new GameObject(name);
+		gameObject.transform.parent = parent ?? canvas.transform;
+		return gameObject.GetComponent<T>() ?? gameObject.AddComponent<T>();
+	}
+
+	private static T[] Blanks<T>(string name, int count) where T : UnityEngine.Object, new()
+	{
+		return Enumerable.Range(0, count).Select(i => new T { name = name + i }).ToArray();
+	}
+
+	// Runs frames until the condition holds; false when it never did.
+	public bool RunUntil(Func<bool> condition, int maxFrames = 1000)
+	{
+		for (int i = 0; i < maxFrames && !condition(); i++)
+		{
+			Engine.Frame();
+			System.Threading.Thread.Sleep(1);
+		}
+		return condition();
+	}
+
+	public void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			Engine.Frame();
+		}
+	}
+
+	public BTPOPUP OpenPopup => (BTPOPUP)Array.IndexOf(ui.popups, ui.currentPopup);
+
+	public bool Loaded => ui.currentPopup != ui.popups[(int)BTPOPUP.LOADING] && ui.worldRankList.label.text != null;
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace LOBSTER
+{
+	[Serializable]
+	public class ShapeVector
+	{
+	}
+}
