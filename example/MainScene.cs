@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Lean.Localization;
 using TMPro;
 using UnityEngine;
@@ -65,44 +66,23 @@ public class MainScene
 		ui.worldRankList.label = Add<TextMeshProUGUI>("List", ui.worldRankList.transform);
 		ui.localRankList = Add<BTRankPanel>("LocalRank");
 		ui.localRankList.label = Add<TextMeshProUGUI>("List", ui.localRankList.transform);
+		foreach (FieldInfo field in typeof(BTMainUI).GetFields())
+		{
+			if (new[] { typeof(TextMeshProUGUI), typeof(Text), typeof(Image), typeof(InputField), typeof(Animator), typeof(Transform) }.Contains(field.FieldType))
+			{
+				field.SetValue(ui, Add(field.FieldType, field.Name));
+			}
+		}
+		ui.tankRootSpawn.parent = ui.tankRoot;
+		ui.tankRootSpawn_popup.parent = ui.tankRoot_popup;
+		ui.coinTarget.position = new Vector3(800f, 500f, 0f);
+		ui.level_fg = Enumerable.Range(0, 10).Select(i => Add<Image>("Level" + i)).ToArray();
+		ui.flagIcons = FlagCodes.Select(code => new Sprite { name = code }).ToArray();
 		ui.purchaseLoadingPopup = Add<Transform>("PurchaseLoading").gameObject;
 		ui.purchaseLoadingPopup.SetActive(false);
-		ui.flagIcons = FlagCodes.Select(code => new Sprite { name = code }).ToArray();
-		ui.flag = Add<Image>("Flag");
-		ui.flag2 = Add<Image>("Flag2");
-		ui.nickname = Add<Text>("Nickname");
-		ui.nickname2 = Add<Text>("Nickname2");
-		ui.nicknameInput = Add<InputField>("NicknameInput");
-		ui.nicknameInput2 = Add<InputField>("NicknameInput2");
-		ui.ranking = Add<TextMeshProUGUI>("Ranking");
-		ui.bestKill = Add<TextMeshProUGUI>("BestKill");
-		ui.bestKill2 = Add<TextMeshProUGUI>("BestKill2");
-		ui.avgKill = Add<TextMeshProUGUI>("AvgKill");
-		ui.totalKill = Add<TextMeshProUGUI>("TotalKill");
-		ui.result_bestKill = Add<TextMeshProUGUI>("ResultBestKill");
-		ui.result_currentlKill = Add<TextMeshProUGUI>("ResultKill");
-		ui.result_gold = Add<TextMeshProUGUI>("ResultGold");
-		ui.versionString = Add<TextMeshProUGUI>("Version");
-		ui.tankName = Add<TextMeshProUGUI>("TankName");
-		ui.tankDesc = Add<TextMeshProUGUI>("TankDesc");
-		ui.addCoinText = Add<TextMeshProUGUI>("AddCoin");
-		ui.missionProgress = Add<TextMeshProUGUI>("MissionProgress");
-		ui.missionGuage = Add<Image>("MissionGauge");
-		ui.level_fg = Enumerable.Range(0, 10).Select(i => Add<Image>("Level" + i)).ToArray();
-		ui.tankRoot = Add<Transform>("TankRoot");
-		ui.tankRootSpawn = Add<Transform>("Spawn", ui.tankRoot);
-		ui.tankRoot_popup = Add<Transform>("TankRootPopup");
-		ui.tankRootSpawn_popup = Add<Transform>("Spawn", ui.tankRoot_popup);
-		ui.tankShadow = Add<Transform>("TankShadow");
 		ui.uiCamObject = Add<Transform>("UICamera").gameObject;
-		ui.coinRoot = Add<Transform>("CoinRoot");
-		ui.coinTarget = Add<Transform>("CoinTarget");
-		ui.coinTarget.position = new Vector3(800f, 500f, 0f);
 		ui.newMark = Add<Transform>("NewMark").gameObject;
 		ui.BtnFreeGold = Add<Transform>("BtnFreeGold").gameObject;
-		ui.addCoinAnim = Add<Animator>("AddCoinAnim");
-		ui.missionAnimator = Add<Animator>("MissionAnim");
-		ui.missionGuageAnimator = Add<Animator>("MissionGaugeAnim");
 		coinLabel = Add<TextMeshProUGUI>("Coin");
 		BTPlayerData.OnCoinUpdate += coin => coinLabel.text = coin.ToString();
 		canvas.SetActive(true);
@@ -110,9 +90,14 @@ public class MainScene
 
 	private T Add<T>(string name, Transform parent = null) where T : Component
 	{
+		return (T)Add(typeof(T), name, parent);
+	}
+
+	private Component Add(Type type, string name, Transform parent = null)
+	{
 		GameObject gameObject = new GameObject(name);
 		gameObject.transform.parent = parent ?? canvas.transform;
-		return gameObject.GetComponent<T>() ?? gameObject.AddComponent<T>();
+		return (type == typeof(Transform)) ? gameObject.transform : gameObject.AddComponent(type);
 	}
 
 	private static T[] Blanks<T>(string name, int count) where T : UnityEngine.Object, new()

@@ -25,11 +25,10 @@ public static class Program
 			Console.WriteLine("The main screen did not finish loading.");
 		}
 		BTMainUI ui = scene.ui;
-		Console.WriteLine("Open popup:  " + scene.OpenPopup + " (over " + string.Join(", ", ui.popupStack.ToArray()[1..].Select(p => (BTPOPUP)Array.IndexOf(ui.popups, p))) + ")");
+		Console.WriteLine("Popups:      " + string.Join(" over ", ui.popupStack.Select(p => (BTPOPUP)Array.IndexOf(ui.popups, p))));
 		Console.WriteLine("Nickname:    " + ui.nickname.text);
 		Console.WriteLine("Flag:        " + ui.flag.sprite.name);
 		Console.WriteLine("Ranking:     " + ui.ranking.text);
-		Console.WriteLine("World rank:  " + ui.worldRankList.label.text.Trim());
 		Console.WriteLine("Kills:       total " + ui.totalKill.text + ", best " + ui.bestKill.text + ", average " + ui.avgKill.text);
 		Console.WriteLine("Tank:        " + ui.tankName.text + " " + ui.tankDesc.text);
 		Console.WriteLine("Mission:     " + ui.missionProgress.text);

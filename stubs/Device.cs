@@ -12,20 +12,13 @@ namespace UnityEngine
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		private readonly string className;
-
 		public AndroidJavaClass(string className)
 		{
-			this.className = className;
 		}
 
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
-			if (methodName == "GetCountryZipCode")
-			{
-				return (T)(object)RegionInfo.CurrentRegion.TwoLetterISORegionName;
-			}
-			throw new System.NotSupportedException(className + "." + methodName);
+			return (methodName == "GetCountryZipCode") ? (T)(object)RegionInfo.CurrentRegion.TwoLetterISORegionName : default(T);
 		}
 
 		public void CallStatic(string methodName, params object[] args)

@@ -114,9 +114,11 @@ namespace UnityEngine
 
 		public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-		public T AddComponent<T>() where T : Component
+		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+		public Component AddComponent(Type type)
 		{
-			T component = (T)Activator.CreateInstance(typeof(T), true);
+			var component = (Component)Activator.CreateInstance(type, true);
 			component.gameObject = this;
 			component.name = name;
 			components.Add(component);
@@ -316,17 +318,8 @@ namespace UnityEngine
 
 	public struct Color32
 	{
-		public byte r;
-		public byte g;
-		public byte b;
-		public byte a;
-
 		public Color32(byte r, byte g, byte b, byte a)
 		{
-			this.r = r;
-			this.g = g;
-			this.b = b;
-			this.a = a;
 		}
 	}
 
@@ -345,15 +338,7 @@ namespace UnityEngine
 
 		public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				double angle = random.NextDouble() * Math.PI * 2.0;
-				float length = (float)Math.Sqrt(random.NextDouble());
-				return new Vector2((float)Math.Cos(angle) * length, (float)Math.Sin(angle) * length);
-			}
-		}
+		public static Vector2 insideUnitCircle => new Vector2(Range(-0.7f, 0.7f), Range(-0.7f, 0.7f));
 	}
 
 	public static class Screen
@@ -459,10 +444,11 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool loop;
 		public bool mute;
-		public bool isPlaying;
 		public AudioClip lastOneShot;
 
-		public void Play() => isPlaying = true;
+		public void Play()
+		{
+		}
 
 		public void PlayOneShot(AudioClip clip) => lastOneShot = clip;
 	}
