@@ -106,7 +106,7 @@ public class MainScene
 	}
 
 	// Runs frames until the condition holds; false when it never did.
-	public bool RunUntil(Func<bool> condition, int maxFrames = 1000)
+	public bool RunUntil(Func<bool> condition, int maxFrames = 5000)
 	{
 		for (int i = 0; i < maxFrames && !condition(); i++)
 		{

@@ -20,7 +20,7 @@ public static class Program
 		GameServer server = new GameServer(port);
 		ApiManager.serverAddress = "http://127.0.0.1:" + port;
 		MainScene scene = new MainScene();
-		if (!scene.RunUntil(() => scene.Loaded, 5000))
+		if (!scene.RunUntil(() => scene.Loaded))
 		{
 			Console.WriteLine("The main screen did not finish loading.");
 		}

@@ -89,6 +89,7 @@ public class JobTests
 		Until(() => server.requests.Any(r => r.StartsWith("set") && r.Contains(Player.muid)));
 		ui.UpdateAPI();
 		Until(() => ui.worldRankList.label.text.StartsWith("1. " + Player.PlayerNickName + " 7777"));
+		Assert.StartsWith("1. " + Player.PlayerNickName + " 7777", ui.localRankList.label.text);
 		Assert.StartsWith("1 / 1", ui.ranking.text);
 	}
 
