@@ -6,8 +6,7 @@ namespace UnityEngine.Purchasing
 {
 	public enum PayoutType
 	{
-		Currency,
-		Item
+		Currency
 	}
 
 	public enum PurchaseFailureReason

@@ -54,15 +54,9 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		internal static List<Scene> scenes = new List<Scene>();
-		public static Scene activeScene;
-
 		public static Scene GetSceneByName(string name) => scenes.Find(s => s.name == name) ?? new Scene { name = name };
 
-		public static bool SetActiveScene(Scene scene)
-		{
-			activeScene = scene;
-			return scene.isLoaded;
-		}
+		public static bool SetActiveScene(Scene scene) => scene.isLoaded;
 
 		// The host's part: a loaded scene, and the objects it holds.
 		public static Scene CreateScene(string name)
