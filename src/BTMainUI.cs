@@ -388,17 +388,9 @@ public class BTMainUI : MonoBehaviour
 			avgKill.text = ((float)BTPlayerData.Intance.TotalKill / (float)BTPlayerData.Intance.TotalRound).ToString("F2");
 		}
 		totalKill.text = BTPlayerData.Intance.TotalKill.ToString();
-		TextMeshProUGUI bestKillLabel = bestKill2;
-		string text = bestKill.text = BTPlayerData.Intance.BestKill.ToString();
-		bestKillLabel.text = text;
-		Text nicknameLabel = nickname2;
-		text = BTPlayerData.Intance.PlayerNickName;
-		nickname.text = text;
-		nicknameInput2.text = text;
-		nicknameLabel.text = text;
-		Image flagImage = flag2;
-		Sprite sprite = flag.sprite = flagIcons[BTPlayerData.Intance.PlayerFlag];
-		flagImage.sprite = sprite;
+		bestKill2.text = bestKill.text = BTPlayerData.Intance.BestKill.ToString();
+		nickname2.text = nicknameInput2.text = nickname.text = BTPlayerData.Intance.PlayerNickName;
+		flag2.sprite = flag.sprite = flagIcons[BTPlayerData.Intance.PlayerFlag];
 		flag2.SetNativeSize();
 		flag.SetNativeSize();
 		string localRank = (Instance.lastMyRank.myranklocalscore > 0) ? Instance.lastMyRank.myranklocalscore.ToString() : "-";
@@ -414,8 +406,7 @@ public class BTMainUI : MonoBehaviour
 		BTPlayerData.Intance.TotalKill += killCount;
 		result_bestKill.text = BTPlayerData.Intance.BestKill.ToString();
 		result_currentlKill.text = killCount.ToString();
-		int baseGold = (tanklevel + killCount) * 2;
-		int gold = baseGold;
+		int gold = (tanklevel + killCount) * 2;
 		BTPlayerData.Intance.Coin += gold;
 		BTPlayerData.Save();
 		result_gold.text = gold.ToString();
@@ -428,10 +419,7 @@ public class BTMainUI : MonoBehaviour
 		{
 			text = "Player" + UnityEngine.Random.Range(0, 500000).ToString("D6");
 		}
-		InputField inputField = nicknameInput2;
-		string newName = BTPlayerData.Intance.PlayerNickName = text;
-		nickname.text = newName;
-		inputField.text = newName;
+		nicknameInput2.text = nickname.text = BTPlayerData.Intance.PlayerNickName = text;
 		BTPlayerData.Save();
 		Instance.ProfileUpdate();
 		ClosePopup();
@@ -444,10 +432,7 @@ public class BTMainUI : MonoBehaviour
 		{
 			text = "Player" + UnityEngine.Random.Range(0, 500000).ToString("D6");
 		}
-		InputField inputField = nicknameInput;
-		string newName = BTPlayerData.Intance.PlayerNickName = text;
-		nickname.text = newName;
-		inputField.text = newName;
+		nicknameInput.text = nickname.text = BTPlayerData.Intance.PlayerNickName = text;
 		BTPlayerData.Save();
 		Instance.ProfileUpdate();
 	}
@@ -780,8 +765,7 @@ public class BTMainUI : MonoBehaviour
 	public void CoinFly(int reward, Vector3 startPos, Vector3 desPos, Transform parent, bool coinUpdate)
 	{
 		GameObject coin = LeanPool.Spawn(coinPrefab, startPos, Quaternion.identity, parent);
-		Vector3 particlePos = default(Vector3);
-		particlePos = desPos;
+		Vector3 particlePos = desPos;
 		particlePos.z -= 10f;
 		if (coinUpdate)
 		{
