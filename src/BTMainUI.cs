@@ -140,7 +140,7 @@ public class BTMainUI : MonoBehaviour
 		OpenPopup(BTPOPUP.LOADING);
 		tankRoot.gameObject.SetActive(false);
 		tankRoot_popup.gameObject.SetActive(false);
-		float aspect = (float)Screen.width / (float)Screen.height;
+		float aspect = (float)Screen.width / Screen.height;
 		float targetAspect = 1.77777779f;
 		float scale = 0f;
 		if (aspect > targetAspect)
@@ -225,7 +225,7 @@ public class BTMainUI : MonoBehaviour
 			yield return null;
 		}
 		FindSceneLight(scene);
-		if ((bool)sceneLight)
+		if (sceneLight)
 		{
 			sceneLight.enabled = false;
 		}
@@ -279,7 +279,7 @@ public class BTMainUI : MonoBehaviour
 		GoogleMobileAdsDemoScript.AD_RequestRewardBasedVideo();
 		UpdateAPI();
 		ProfileUpdate();
-		if ((bool)sceneLight)
+		if (sceneLight)
 		{
 			sceneLight.enabled = false;
 		}
@@ -385,7 +385,7 @@ public class BTMainUI : MonoBehaviour
 		}
 		else
 		{
-			avgKill.text = ((float)BTPlayerData.Intance.TotalKill / (float)BTPlayerData.Intance.TotalRound).ToString("F2");
+			avgKill.text = ((float)BTPlayerData.Intance.TotalKill / BTPlayerData.Intance.TotalRound).ToString("F2");
 		}
 		totalKill.text = BTPlayerData.Intance.TotalKill.ToString();
 		bestKill2.text = bestKill.text = BTPlayerData.Intance.BestKill.ToString();
@@ -604,7 +604,7 @@ public class BTMainUI : MonoBehaviour
 		BTPlayerData.Intance._coin += coin;
 		BTPlayerData.Save();
 		Vector3 position = Vector3.zero;
-		if ((bool)EventSystem.current && (bool)EventSystem.current.currentSelectedGameObject)
+		if (EventSystem.current && EventSystem.current.currentSelectedGameObject)
 		{
 			position = EventSystem.current.currentSelectedGameObject.transform.position;
 		}
@@ -631,7 +631,7 @@ public class BTMainUI : MonoBehaviour
 		component.turretTransform.localRotation = Quaternion.identity;
 		UpdateTankInfo(byTankUID);
 		UpdateTankPos();
-		tankShadow.localScale = ((float)(byTankUID.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
+		tankShadow.localScale = ((byTankUID.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
 	}
 
 	public void OnTankChangePopup(BTInventoryData targetTank)
@@ -648,7 +648,7 @@ public class BTMainUI : MonoBehaviour
 		component.changeSet(byTankUID.tankLevel - 1);
 		component.turretTransform.localRotation = Quaternion.identity;
 		ShowTankPopup(isShow: true);
-		tankShadow.localScale = ((float)(byTankUID.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
+		tankShadow.localScale = ((byTankUID.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
 	}
 
 	public void ShowTankPopup(bool isShow)
@@ -659,7 +659,7 @@ public class BTMainUI : MonoBehaviour
 		{
 			BTInventoryData byTankUID = BTPlayerData.Intance.GetByTankUID(BTPlayerData.Intance.currentSelectedTank);
 			view_model.GetComponent<TankUpgradeSet2>().changeSet(byTankUID.tankLevel - 1);
-			tankShadow.localScale = ((float)(byTankUID.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
+			tankShadow.localScale = ((byTankUID.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
 		}
 	}
 
@@ -733,7 +733,7 @@ public class BTMainUI : MonoBehaviour
 			text = "<sprite name=\"S\">";
 		}
 		tankName.text = text + tankRecord.displayName;
-		if ((bool)tankDesc)
+		if (tankDesc)
 		{
 			tankDesc.text = "Lv." + tank.tankLevel;
 		}
@@ -823,7 +823,7 @@ public class BTMainUI : MonoBehaviour
 		for (int i = 0; i < count; i++)
 		{
 			Product p = purchaseRestoreQueue.Dequeue();
-			LeanTween.delayedCall(0.5f * (float)(i + 1), (Action)delegate
+			LeanTween.delayedCall(0.5f * (i + 1), (Action)delegate
 			{
 				BuyCoin(p);
 			});
@@ -1063,7 +1063,7 @@ public class BTMainUI : MonoBehaviour
 			target = (missionNumber.intValue - 1) * 5;
 		}
 		missionProgress.text = Mathf.Min(killCount.intValue, target) + "/" + target;
-		missionGuage.fillAmount = (float)Mathf.Min(killCount.intValue, target) / (float)target;
+		missionGuage.fillAmount = (float)Mathf.Min(killCount.intValue, target) / target;
 		if (killCount.intValue >= target)
 		{
 			missionAnimator.SetTrigger("open");
