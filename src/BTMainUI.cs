@@ -133,7 +133,7 @@ public class BTMainUI : MonoBehaviour
 		Instance = this;
 		Lorvoro.BannerManager.Instance.Init();
 		getCountry();
-		CanvasObject = base.gameObject;
+		CanvasObject = gameObject;
 		BTPlayerData.Intance.Init();
 		popups[6].GetComponent<BTInventory>().Setup();
 		OpenPopup(BTPOPUP.MAIN);
@@ -141,7 +141,7 @@ public class BTMainUI : MonoBehaviour
 		tankRoot.gameObject.SetActive(false);
 		tankRoot_popup.gameObject.SetActive(false);
 		float aspect = (float)Screen.width / Screen.height;
-		float targetAspect = 1.77777779f;
+		float targetAspect = 16f / 9f;
 		float scale = 0f;
 		if (aspect > targetAspect)
 		{
@@ -174,7 +174,7 @@ public class BTMainUI : MonoBehaviour
 			}
 			else
 			{
-				UnityEngine.Debug.LogError($"Could not resolve all Firebase dependencies: {result}");
+				Debug.LogError($"Could not resolve all Firebase dependencies: {result}");
 			}
 		});
 		BtnFreeGold.SetActive(false);
@@ -930,14 +930,11 @@ public class BTMainUI : MonoBehaviour
 			AndroidJavaClass helperClass = new AndroidJavaClass("net.lorvoro.wnhelper.LorvoroHelper");
 			AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			AndroidJavaObject activity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
-			text = helperClass.CallStatic<string>("GetCountryZipCode", new object[1]
-			{
-				activity
-			});
+			text = helperClass.CallStatic<string>("GetCountryZipCode", activity);
 		}
 		catch (Exception ex)
 		{
-			UnityEngine.Debug.Log(ex);
+			Debug.Log(ex);
 		}
 		if (string.IsNullOrEmpty(text))
 		{
@@ -968,7 +965,7 @@ public class BTMainUI : MonoBehaviour
 		}
 		catch (Exception ex)
 		{
-			UnityEngine.Debug.Log(ex);
+			Debug.Log(ex);
 		}
 	}
 
