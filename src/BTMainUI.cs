@@ -192,12 +192,12 @@ public class BTMainUI : MonoBehaviour
 				try
 				{
 					string json = e.Message.Data["wjson"];
-					FCMData fCMData = JsonUtility.FromJson<FCMData>(json);
-					int count = int.Parse(fCMData.value);
+					FCMData fcmData = JsonUtility.FromJson<FCMData>(json);
+					int count = int.Parse(fcmData.value);
 					List<GIFTITEM> list = ApiManager.GiftLoad();
 					list.Add(new GIFTITEM
 					{
-						name = fCMData.type,
+						name = fcmData.type,
 						count = count
 					});
 					ApiManager.GiftSave(list);
@@ -260,11 +260,11 @@ public class BTMainUI : MonoBehaviour
 	{
 		sceneLight = null;
 		GameObject[] rootGameObjects = scene.GetRootGameObjects();
-		foreach (GameObject gameObject in rootGameObjects)
+		foreach (GameObject rootObject in rootGameObjects)
 		{
-			if (gameObject.name == "Directional Light")
+			if (rootObject.name == "Directional Light")
 			{
-				sceneLight = gameObject.GetComponent<Light>();
+				sceneLight = rootObject.GetComponent<Light>();
 				break;
 			}
 		}
@@ -311,9 +311,9 @@ public class BTMainUI : MonoBehaviour
 		Instance.worldRankList.InitData(ApiManager.RankLoad());
 		Instance.localRankList.InitData(ApiManager.RankLoad(isWorldRanking: false));
 		Instance.lastMyRank = ApiManager.MyRankLoad();
-		string text = (Instance.lastMyRank.myranklocalscore > 0) ? Instance.lastMyRank.myranklocalscore.ToString() : "-";
-		string text2 = (Instance.lastMyRank.myrankscore > 0) ? Instance.lastMyRank.myrankscore.ToString() : "-";
-		Instance.ranking.text = text + " / " + text2;
+		string localRank = (Instance.lastMyRank.myranklocalscore > 0) ? Instance.lastMyRank.myranklocalscore.ToString() : "-";
+		string worldRank = (Instance.lastMyRank.myrankscore > 0) ? Instance.lastMyRank.myrankscore.ToString() : "-";
+		Instance.ranking.text = localRank + " / " + worldRank;
 	}
 
 	public void UpdateAPI()
@@ -322,14 +322,14 @@ public class BTMainUI : MonoBehaviour
 		{
 			CodelessIAPStoreListener.Instance.developerPayload = SystemInfo.deviceUniqueIdentifier;
 			Debug.Log("Create Account");
-			ApiManager.Request(ApiManager.API_CREATE, null, delegate(ResponseData respone)
+			ApiManager.Request(ApiManager.API_CREATE, null, delegate(ResponseData response)
 			{
-				if (respone.STATUS)
+				if (response.STATUS)
 				{
 					if (string.IsNullOrEmpty(BTPlayerData.Intance.muid))
 					{
 						Debug.Log("Account created");
-						BTPlayerData.Intance.muid = respone.RESDATA.muid;
+						BTPlayerData.Intance.muid = response.RESDATA.muid;
 						BTPlayerData.Save();
 						CodelessIAPStoreListener.Instance.developerPayload = BTPlayerData.Intance.muid;
 						UpdateRanking();
@@ -337,7 +337,7 @@ public class BTMainUI : MonoBehaviour
 				}
 				else
 				{
-					Debug.Log(respone.RESDATA.error);
+					Debug.Log(response.RESDATA.error);
 				}
 			});
 		}
@@ -621,17 +621,17 @@ public class BTMainUI : MonoBehaviour
 		{
 			view_model_pooler.FastDespawn(view_model, 0f);
 		}
-		BTInventoryData byTankUID = BTPlayerData.Intance.GetByTankUID(BTPlayerData.Intance.currentSelectedTank);
-		view_model_pooler = PrefabPreloader.preload_pooler[byTankUID.tankID];
+		BTInventoryData tank = BTPlayerData.Intance.GetByTankUID(BTPlayerData.Intance.currentSelectedTank);
+		view_model_pooler = PrefabPreloader.preload_pooler[tank.tankID];
 		view_model = view_model_pooler.FastSpawn(Vector3.zero, Quaternion.identity, tankRootSpawn);
 		view_model.transform.localPosition = Vector3.zero;
 		TankUpgradeSet2 component = view_model.GetComponent<TankUpgradeSet2>();
 		component.isPreview = true;
-		component.changeSet(byTankUID.tankLevel - 1);
+		component.changeSet(tank.tankLevel - 1);
 		component.turretTransform.localRotation = Quaternion.identity;
-		UpdateTankInfo(byTankUID);
+		UpdateTankInfo(tank);
 		UpdateTankPos();
-		tankShadow.localScale = ((byTankUID.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
+		tankShadow.localScale = ((tank.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
 	}
 
 	public void OnTankChangePopup(BTInventoryData targetTank)
@@ -640,15 +640,15 @@ public class BTMainUI : MonoBehaviour
 		{
 			popup_view_model_pooler.FastDespawn(popup_view_model, 0f);
 		}
-		BTInventoryData byTankUID = BTPlayerData.Intance.GetByTankUID(targetTank.uid);
-		popup_view_model_pooler = PrefabPreloader.preload_pooler[byTankUID.tankID];
+		BTInventoryData tank = BTPlayerData.Intance.GetByTankUID(targetTank.uid);
+		popup_view_model_pooler = PrefabPreloader.preload_pooler[tank.tankID];
 		popup_view_model = popup_view_model_pooler.FastSpawn(Vector3.zero, Quaternion.identity, tankRootSpawn_popup);
 		TankUpgradeSet2 component = popup_view_model.GetComponent<TankUpgradeSet2>();
 		component.isPreview = true;
-		component.changeSet(byTankUID.tankLevel - 1);
+		component.changeSet(tank.tankLevel - 1);
 		component.turretTransform.localRotation = Quaternion.identity;
 		ShowTankPopup(isShow: true);
-		tankShadow.localScale = ((byTankUID.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
+		tankShadow.localScale = ((tank.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
 	}
 
 	public void ShowTankPopup(bool isShow)
@@ -657,9 +657,9 @@ public class BTMainUI : MonoBehaviour
 		tankRoot_popup.gameObject.SetActive(isShow);
 		if (!isShow)
 		{
-			BTInventoryData byTankUID = BTPlayerData.Intance.GetByTankUID(BTPlayerData.Intance.currentSelectedTank);
-			view_model.GetComponent<TankUpgradeSet2>().changeSet(byTankUID.tankLevel - 1);
-			tankShadow.localScale = ((byTankUID.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
+			BTInventoryData tank = BTPlayerData.Intance.GetByTankUID(BTPlayerData.Intance.currentSelectedTank);
+			view_model.GetComponent<TankUpgradeSet2>().changeSet(tank.tankLevel - 1);
+			tankShadow.localScale = ((tank.tankLevel - 1) / 49f * 4f + 1f) * Vector3.one * 0.4f;
 		}
 	}
 
@@ -791,12 +791,12 @@ public class BTMainUI : MonoBehaviour
 		{
 			property = BTPlayerData.Intance.SetProperty("lastDailyRewardDate", "0");
 		}
-		DateTime dateTime = DateTime.FromBinary(Convert.ToInt64(property.stringValue));
-		if (dateTime == DateTime.Today)
+		DateTime lastRewardDate = DateTime.FromBinary(Convert.ToInt64(property.stringValue));
+		if (lastRewardDate == DateTime.Today)
 		{
 			return;
 		}
-		if (dateTime.AddDays(1.0) != DateTime.Today)
+		if (lastRewardDate.AddDays(1.0) != DateTime.Today)
 		{
 			BTPlayerData.Intance.SetProperty("dailyRewardTime", 0);
 		}
@@ -843,7 +843,7 @@ public class BTMainUI : MonoBehaviour
 		}
 		string payNo = e.purchasedProduct.transactionID;
 		string orderNo = e.purchasedProduct.transactionID;
-		string acount_Uid = SystemInfo.deviceUniqueIdentifier;
+		string accountUid = SystemInfo.deviceUniqueIdentifier;
 		PaymentData message = new PaymentData
 		{
 			user_uid = BTPlayerData.Intance.muid,
@@ -852,24 +852,24 @@ public class BTMainUI : MonoBehaviour
 			market_payno = payNo,
 			market_orderno = orderNo,
 			market_productid = e.purchasedProduct.definition.storeSpecificId,
-			service_userid = acount_Uid,
+			service_userid = accountUid,
 			platform = "G",
 			price = Convert.ToDouble(e.purchasedProduct.metadata.localizedPrice).ToString(),
 			currency = e.purchasedProduct.metadata.isoCurrencyCode,
 			pay_data = e.purchasedProduct.receipt
 		};
-		ApiManager.Request(ApiManager.API_PAYMENT, message, delegate(ResponseData respone)
+		ApiManager.Request(ApiManager.API_PAYMENT, message, delegate(ResponseData response)
 		{
-			bool activeInHierarchy = purchaseLoadingPopup.activeInHierarchy;
+			bool wasLoading = purchaseLoadingPopup.activeInHierarchy;
 			SetPurchaseLoading(isShow: false);
-			if (respone.STATUS)
+			if (response.STATUS)
 			{
 				CodelessIAPStoreListener.Instance.StoreController.ConfirmPendingPurchase(e.purchasedProduct);
-				if (respone.CODE == 200)
+				if (response.CODE == 200)
 				{
 					if (e.purchasedProduct.definition.payout.type == PayoutType.Currency)
 					{
-						if (!activeInHierarchy)
+						if (!wasLoading)
 						{
 							purchaseRestoreQueue.Enqueue(e.purchasedProduct);
 						}
@@ -879,12 +879,12 @@ public class BTMainUI : MonoBehaviour
 						}
 					}
 				}
-				else if (respone.CODE == 288 && activeInHierarchy)
+				else if (response.CODE == 288 && wasLoading)
 				{
 					OnPurchaseFailue(e.purchasedProduct, PurchaseFailureReason.Unknown);
 				}
 			}
-			else if (activeInHierarchy)
+			else if (wasLoading)
 			{
 				OnPurchaseFailue(e.purchasedProduct, PurchaseFailureReason.Unknown);
 			}
@@ -1000,8 +1000,8 @@ public class BTMainUI : MonoBehaviour
 		{
 			if (game != null)
 			{
-				GameObject gameObject = OpenPopup(BTPOPUP.LOAD_CHECK);
-				BTCommonPopup component = gameObject.GetComponent<BTCommonPopup>();
+				GameObject loadCheckPopup = OpenPopup(BTPOPUP.LOAD_CHECK);
+				BTCommonPopup component = loadCheckPopup.GetComponent<BTCommonPopup>();
 				component.onYes = delegate
 				{
 					GpgsManager.LoadGame(game);
@@ -1097,8 +1097,8 @@ public class BTMainUI : MonoBehaviour
 			killCount.intValue = 0;
 			BTPlayerData.Intance._coin += targetGold;
 			BTPlayerData.Save();
-			GameObject purchaseSuccessPopup = OpenPopup(BTPOPUP.MISSION_REWARD);
-			BTCommonPopup component = purchaseSuccessPopup.GetComponent<BTCommonPopup>();
+			GameObject missionRewardPopup = OpenPopup(BTPOPUP.MISSION_REWARD);
+			BTCommonPopup component = missionRewardPopup.GetComponent<BTCommonPopup>();
 			component.mainText.text = targetGold.ToString();
 			component.onYes = (component.onNo = delegate
 			{
@@ -1117,7 +1117,7 @@ public class BTMainUI : MonoBehaviour
 					};
 					ratePopup.onClose2 = delegate
 					{
-						GetCoinMainScreen(targetGold, 10, purchaseSuccessPopup.transform.position);
+						GetCoinMainScreen(targetGold, 10, missionRewardPopup.transform.position);
 						CheckKillMission();
 					};
 				}
@@ -1130,7 +1130,7 @@ public class BTMainUI : MonoBehaviour
 			{
 				if (missionNumber.intValue != 3)
 				{
-					GetCoinMainScreen(targetGold, 10, purchaseSuccessPopup.transform.position);
+					GetCoinMainScreen(targetGold, 10, missionRewardPopup.transform.position);
 					CheckKillMission();
 				}
 			};
