@@ -13,7 +13,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class BTMainUITests
 {
 	private static readonly int port = Program.FreePort();
 	private static readonly GameServer server = new GameServer(port);
@@ -22,7 +22,7 @@ public class JobTests
 
 	private static BTPlayerData Player => BTPlayerData.Intance;
 
-	public JobTests()
+	public BTMainUITests()
 	{
 		ApiManager.serverAddress = "http://127.0.0.1:" + port;
 		server.gifts = new List<GIFTITEM>();
