@@ -513,7 +513,7 @@ public class BTMainUI : MonoBehaviour
 		GameObject closedPopup = currentPopup;
 		popupStack.Pop();
 		currentPopup = popupStack.Peek();
-		currentPopup.SetActive(value: true);
+		currentPopup.SetActive(true);
 		if (currentPopup == popups[5])
 		{
 			GoogleMobileAdsDemoScript.AD_ShowBanner(isShow: true);
@@ -539,7 +539,7 @@ public class BTMainUI : MonoBehaviour
 			newMark.SetActive(BTPlayerData.Intance.inventory.FindIndex((BTInventoryData p) => p.isNew) != -1);
 			CheckKillMission();
 		}
-		closedPopup.SetActive(value: false);
+		closedPopup.SetActive(false);
 		if (closedPopup == popups[17])
 		{
 			newMark.SetActive(BTPlayerData.Intance.inventory.FindIndex((BTInventoryData p) => p.isNew) != -1);
@@ -691,12 +691,12 @@ public class BTMainUI : MonoBehaviour
 			{
 				if (!BtnFreeGold.activeInHierarchy)
 				{
-					BtnFreeGold.SetActive(value: true);
+					BtnFreeGold.SetActive(true);
 				}
 			}
 			else if (BtnFreeGold.activeInHierarchy)
 			{
-				BtnFreeGold.SetActive(value: false);
+				BtnFreeGold.SetActive(false);
 			}
 		}
 	}
@@ -705,7 +705,7 @@ public class BTMainUI : MonoBehaviour
 	{
 		if (GoogleMobileAdsDemoScript.AD_IsRewardBasedLoaded())
 		{
-			BtnFreeGold.SetActive(value: false);
+			BtnFreeGold.SetActive(false);
 			GoogleMobileAdsDemoScript.OnRewardComplete = delegate
 			{
 				BuyCoinBtn(gamedata.data.gameSetting.GetData("FREE_GOLD"));
